@@ -20,9 +20,9 @@ namespace FastqSplitter
             char[] seq1 = string1.ToCharArray();
             char[] seq2 = string2.ToCharArray();
 
-            // GetUpperBound(0) is the length minus one. string2 must be at least as long as this
-            // range, or seq2[i] throws.
-            for (int i = 0; i < seq1.GetUpperBound(0); i++)
+            // Every position of string1 is compared. string2 must be at least as long, or seq2[i]
+            // throws.
+            for (int i = 0; i < seq1.Length; i++)
             {
                 if (seq1[i] != seq2[i])
                     vDiffCount++;

@@ -31,7 +31,8 @@ namespace FastqSplitter
         }
         public static float HammingPercentage(string source, string target)
         {
-            float levPercentage = (HammingDistance(source, target) / source.Length) * 100;
+            // HammingDistance already gives the percentage of matching positions.
+            float levPercentage = 100.0F - HammingDistance(source, target);
             return (levPercentage);
         }
 
