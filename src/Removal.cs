@@ -190,35 +190,27 @@ namespace FastqSplitter
                 string seqString = Seq.SeqData;
                 string qualString = Seq.SeqQuality;
                 int i = 0;
-                if (seqString.Length > revPrimSize + 6)
+                // The last pass must still hand on a read longer than the primer.
+                if (seqString.Length > revPrimSize + 7)
                 {
                     // Drops up to seven leading bases one at a time and retries the search after
                     // each, for primers that start a few bases late.
-                    while (i <= 6)
+                    while (i <= 6 && !bFound)
                     {
                         i++;
-                        if (!bFound)
-                        {
-                            var baseDump = RemoveReversePrimer(seqString.Substring(1), qualString.Substring(1), reversePrimerList, false);
-                            seqString = baseDump.Item1;
-                            qualString = baseDump.Item2;
-                            bFound = baseDump.Item3;
+                        var baseDump = RemoveReversePrimer(seqString.Substring(1), qualString.Substring(1), reversePrimerList, false);
+                        seqString = baseDump.Item1;
+                        qualString = baseDump.Item2;
+                        bFound = baseDump.Item3;
+                    }
 
-
-                            // These lines are appended on every pass, not only after a hit.
-                            sbSeq.Append(Seq.SeqHeader + "\n");
-                            sbSeq.Append(seqString + "\n");
-                            sbSeq.Append(Seq.SeqComment + "\n");
-                            sbSeq.Append(qualString + "\n");
-                        }
-                        else
-                        {
-                            sbSeq.Append(Seq.SeqHeader + "\n");
-                            sbSeq.Append(seqString + "\n");
-                            sbSeq.Append(Seq.SeqComment + "\n");
-                            sbSeq.Append(qualString + "\n");
-                            break;
-                        }
+                    // One record, the read cut after the primer, once a pass has found it.
+                    if (bFound)
+                    {
+                        sbSeq.Append(Seq.SeqHeader + "\n");
+                        sbSeq.Append(seqString + "\n");
+                        sbSeq.Append(Seq.SeqComment + "\n");
+                        sbSeq.Append(qualString + "\n");
                     }
                 }
             }
@@ -307,26 +299,22 @@ namespace FastqSplitter
                 string qualString1 = qualString;
 
                 int i = 0;
-                if (seqString1.Length > revPrimSize + 6)
+                if (seqString1.Length > revPrimSize + 7)
                 {
-                    // The shifted result is copied back only on the pass after a hit. A hit on the
-                    // final, seventh pass leaves the read uncut.
-                    while (i <= 6)
+                    // The shifted result is copied back after a hit on any pass, the seventh
+                    // included.
+                    while (i <= 6 && !bFound)
                     {
                         i++;
-                        if (!bFound)
-                        {
-                            var baseDump = RemoveReversePrimer(seqString1.Substring(1), qualString1.Substring(1), reversePrimerList, false);
-                            seqString1 = baseDump.Item1;
-                            qualString1 = baseDump.Item2;
-                            bFound = baseDump.Item3;
-                        }
-                        else
-                        {
-                            seqString = seqString1;
-                            qualString = qualString1;
-                            break;
-                        }
+                        var baseDump = RemoveReversePrimer(seqString1.Substring(1), qualString1.Substring(1), reversePrimerList, false);
+                        seqString1 = baseDump.Item1;
+                        qualString1 = baseDump.Item2;
+                        bFound = baseDump.Item3;
+                    }
+                    if (bFound)
+                    {
+                        seqString = seqString1;
+                        qualString = qualString1;
                     }
                 }
             }
@@ -339,8 +327,8 @@ namespace FastqSplitter
         /// <summary>
         /// Cuts after the first primer found in sequence, trying exact matches before near matches.
         /// With revandcomp, the sequence is reverse-complemented for the search and the kept part
-        /// is flipped back, while the quality string is cut as it is. Reads no longer than the
-        /// primer return null.
+        /// is flipped back, while the quality string loses the same bases from its end. Reads no
+        /// longer than the primer return null.
         /// </summary>
         public static Tuple<string, string, bool> RemoveReversePrimer(string sequence, string quality, List<string> reversePrimerList, bool revandcomp)
         {
@@ -360,9 +348,9 @@ namespace FastqSplitter
                 if (test.Item1 == true)
                 {
                     returnSeq = sequence.Substring(test.Item2);
-                    // The quality string is cut at the same index, so it stays aligned with the
-                    // sequence.
-                    returnQual = quality.Substring(test.Item2);
+                    // The quality string loses the same bases as the sequence, so it stays aligned
+                    // with it.
+                    returnQual = revandcomp ? quality.Substring(0, quality.Length - test.Item2) : quality.Substring(test.Item2);
                     if (revandcomp)
                         returnSeq = RevAndComp.ReverseAndCompliment(returnSeq);
                     returnTup = Tuple.Create(returnSeq, returnQual, test.Item1);
@@ -373,7 +361,7 @@ namespace FastqSplitter
                     if (test.Item1 == true)
                     {
                         returnSeq = sequence.Substring(test.Item2);
-                        returnQual = quality.Substring(test.Item2);
+                        returnQual = revandcomp ? quality.Substring(0, quality.Length - test.Item2) : quality.Substring(test.Item2);
                         if (revandcomp)
                             returnSeq = RevAndComp.ReverseAndCompliment(returnSeq);
                         returnTup = Tuple.Create(returnSeq, returnQual, test.Item1);
@@ -382,7 +370,7 @@ namespace FastqSplitter
                     {
                         // Item3 false tells callers that no primer was found and that the strings
                         // are unchanged.
-                        returnTup = Tuple.Create(sequence, quality, false);
+                        returnTup = Tuple.Create(revandcomp ? RevAndComp.ReverseAndCompliment(sequence) : sequence, quality, false);
                     }
 
                 }
