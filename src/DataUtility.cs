@@ -167,9 +167,9 @@ namespace FastqSplitter
             int vColRowSum = 0;
             for (int i = startCol; i < dt.Columns.Count; i++)
             {
-                // When no row matches, FirstOrDefault returns null and the Field call throws. The
-                // Select filter runs again for every column.
-                vColRowSum += dt.Select(criteria).FirstOrDefault().Field<int>(i);
+                // When no row matches, nothing is added. The Select filter runs again for every
+                // column.
+                vColRowSum += dt.Select(criteria).FirstOrDefault()?.Field<int>(i) ?? 0;
             }
             return vColRowSum;
         }
@@ -187,11 +187,11 @@ namespace FastqSplitter
             dt.Columns.Add("comment", typeof(String));
             dt.Columns.Add("qual", typeof(String));
 
-            FileStream fileStreamSeq = new FileStream(fastaFile, FileMode.Open);
+            FileStream fileStreamSeq = new FileStream(fastaFile, FileMode.Open, FileAccess.Read);
             BufferedStream bufferedStreamSeq = new BufferedStream(fileStreamSeq);
             StreamReader readerSeq = new StreamReader(bufferedStreamSeq);
 
-            FileStream fileStreamQual = new FileStream(qualFile, FileMode.Open);
+            FileStream fileStreamQual = new FileStream(qualFile, FileMode.Open, FileAccess.Read);
             BufferedStream bufferedStreamQual = new BufferedStream(fileStreamQual);
             StreamReader readerQual = new StreamReader(bufferedStreamQual);
 
@@ -295,7 +295,7 @@ namespace FastqSplitter
             dt.Columns.Add("header", typeof(String)); //metadata/taxa and metrics
             dt.Columns.Add("sequence", typeof(String));
 
-            FileStream fileStream = new FileStream(fastaFile, FileMode.Open);
+            FileStream fileStream = new FileStream(fastaFile, FileMode.Open, FileAccess.Read);
             BufferedStream bufferedStream = new BufferedStream(fileStream);
             StreamReader reader = new StreamReader(bufferedStream);
 
@@ -369,7 +369,7 @@ namespace FastqSplitter
             dt.Columns.Add("header", typeof(String)); //metadata/taxa and metrics
             dt.Columns.Add("qual", typeof(String));
 
-            FileStream fileStreamQual = new FileStream(qualFile, FileMode.Open);
+            FileStream fileStreamQual = new FileStream(qualFile, FileMode.Open, FileAccess.Read);
             BufferedStream bufferedStreamQual = new BufferedStream(fileStreamQual);
             StreamReader readerQual = new StreamReader(bufferedStreamQual);
 
@@ -435,7 +435,7 @@ namespace FastqSplitter
         public static DataTable ParseFastQToDataTable(string fastqFile, string tableName)
         {
             string line1, line2, line3, line4;
-            FileStream fileStream = new FileStream(fastqFile, FileMode.Open);
+            FileStream fileStream = new FileStream(fastqFile, FileMode.Open, FileAccess.Read);
             BufferedStream bufferedStream = new BufferedStream(fileStream);
             StreamReader reader = new StreamReader(bufferedStream);
 
@@ -566,7 +566,7 @@ namespace FastqSplitter
         public static DataTable ParseAnalysisTabFileToDataTable(string TabFile, string tablename)
         {
             DataTable dt = new DataTable(tablename);
-            StreamReader reader = new StreamReader(TabFile);
+            using StreamReader reader = new StreamReader(TabFile);
             // "&amp;" is decoded last, so a value such as "&amp;lt;" becomes "&lt;" and is not
             // decoded a second time into "<".
             string header = reader.ReadLine().Replace("&lt;", "<").Replace("&gt;", ">").Replace("&apos;", "'").Replace("&amp;", "&").Replace("16rRNA", "Taxonomy").Replace("classs", "class").TrimEnd('\t');
@@ -667,7 +667,7 @@ namespace FastqSplitter
             string line1, line2, line3, line4;
             string[] split1;
             string retVal;
-            FileStream fileStream = new FileStream(fastqFile, FileMode.Open);
+            using FileStream fileStream = new FileStream(fastqFile, FileMode.Open, FileAccess.Read);
             BufferedStream bufferedStream = new BufferedStream(fileStream);
             StreamReader reader = new StreamReader(bufferedStream);
 

@@ -16,6 +16,8 @@ namespace FastqSplitter.Tests
         {
             string path = Path.GetTempFileName();
             File.WriteAllText(path, text);
+            // The parsers only read, so they must open files that are read-only.
+            File.SetAttributes(path, FileAttributes.ReadOnly);
             return path;
         }
 
@@ -143,7 +145,7 @@ namespace FastqSplitter.Tests
             ints.Rows.Add("x", 2, 5);
             ints.Rows.Add("y", 10, 20);
             Assert.Equal(30, DataUtility.GetColumnSums(ints, "id = 'y'", 1));
-            Assert.Throws<ArgumentNullException>(() => DataUtility.GetColumnSums(ints, "id = 'z'", 1));
+            Assert.Equal(0, DataUtility.GetColumnSums(ints, "id = 'z'", 1));
         }
     }
 }
