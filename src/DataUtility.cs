@@ -229,13 +229,13 @@ namespace FastqSplitter
                             }
                             else
                             {
-                                DataRow dryDoodle = dt.NewRow();
+                                DataRow row = dt.NewRow();
                                 // The quality text is converted only once the whole record has
                                 // been collected, because the record's lines are gathered first
                                 // and then converted in one call.
-                                dryDoodle.ItemArray = new object[] { header, sbSeq.ToString(), "+", Converters.ConvertFaQualToFastqQuality(sbQual.ToString()) };
+                                row.ItemArray = new object[] { header, sbSeq.ToString(), "+", Converters.ConvertFaQualToFastqQuality(sbQual.ToString()) };
 
-                                dt.Rows.Add(dryDoodle);
+                                dt.Rows.Add(row);
 
                                 sbSeq.Clear();
                                 sbQual.Clear();
@@ -320,10 +320,10 @@ namespace FastqSplitter
                         }
                         else
                         {
-                            DataRow dryDoodle = dt.NewRow();
-                            dryDoodle.ItemArray = new object[] { header, sb.ToString() };
+                            DataRow row = dt.NewRow();
+                            row.ItemArray = new object[] { header, sb.ToString() };
 
-                            dt.Rows.Add(dryDoodle);
+                            dt.Rows.Add(row);
 
                             sb.Clear();
                             header = line;
@@ -392,10 +392,10 @@ namespace FastqSplitter
                         }
                         else
                         {
-                            DataRow dryDoodle = dt.NewRow();
-                            dryDoodle.ItemArray = new object[] { header, sbQual.ToString() };
+                            DataRow row = dt.NewRow();
+                            row.ItemArray = new object[] { header, sbQual.ToString() };
 
-                            dt.Rows.Add(dryDoodle);
+                            dt.Rows.Add(row);
 
                             sbQual.Clear();
                             header = qualLine;
