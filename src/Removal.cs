@@ -279,7 +279,7 @@ namespace FastqSplitter
                         for (int i = 0; i < resetSize; i++)
                         {
                             //test for near match then sliding window
-                            if (ArrayDifference.ArrayDiffCount(Seq.SeqData.Substring(i, revPrimer.Length), revPrimer) <= 2)
+                            if (ArrayDifference.ArrayDiffCount(Seq.SeqData.Substring(i, revPrimer.Length), revPrimer) <= GlobalValues.primerDiffThreshold)
                             {
                                 seqString = seqString.Substring(revPrimer.Length + i);
                                 qualString = qualString.Substring(revPrimer.Length + i);
