@@ -38,11 +38,7 @@ namespace FastqSplitter
         /// <returns></returns>
         public static float ArrayPercentage(string source, string target)
         {
-            float vValue = 0.0f;
-
-            vValue = ((float)ArrayDiffCount(source, target) / (float)source.Length) * 100;
-
-            return vValue;
+            return ((float)ArrayDiffCount(source, target) / source.Length) * 100;
         }
 
         /// <summary>
@@ -53,11 +49,7 @@ namespace FastqSplitter
         /// <returns></returns>
         public static float MatchingPercentage(string source, string target)
         {
-            float vValue = 0.0f;
-
-            vValue = 100.0f - ArrayPercentage(source, target);
-
-            return vValue;
+            return 100.0f - ArrayPercentage(source, target);
         }
     }
 }

@@ -26,20 +26,18 @@ namespace FastqSplitter
 
             // Returns the percentage of matching positions, not a raw distance. For "ACGT" vs
             // "AGGT", 1 mismatch in 4 gives 25, so the method returns 75.
-            float hamPercentage = ((float)proj[0].Key / (float)string1.Length) * 100;
+            float hamPercentage = ((float)proj[0].Key / string1.Length) * 100;
             return (100.0F - hamPercentage);
         }
         public static float HammingPercentage(string source, string target)
         {
             // HammingDistance already gives the percentage of matching positions.
-            float levPercentage = 100.0F - HammingDistance(source, target);
-            return (levPercentage);
+            return 100.0F - HammingDistance(source, target);
         }
 
         public static float MatchingPercentage(string source, string target)
         {
-            float matchingPercentage = (100.0F - HammingPercentage(source, target));
-            return matchingPercentage;
+            return 100.0F - HammingPercentage(source, target);
         }
 
     }

@@ -74,8 +74,7 @@ namespace FastqSplitter
             // This is relative to the source length only. For "ACGT" vs "AGGT" the distance is 1,
             // giving 25. A longer target can push it above 100. With both strings empty it is 0/0,
             // which gives NaN.
-            float levPercentage = ((float)Compute(source, target) / (float)source.Length) * 100;
-            return (levPercentage);
+            return ((float)Compute(source, target) / source.Length) * 100;
         }
 
 
@@ -85,8 +84,7 @@ namespace FastqSplitter
         /// </summary>
         public static float MatchingPercentage(string source, string target)
         {
-            float matchingPercentage = (100.0F - LevenshteinPercentage(source, target));
-            return matchingPercentage;
+            return 100.0F - LevenshteinPercentage(source, target);
         }
 
 
