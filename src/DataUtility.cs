@@ -24,8 +24,7 @@ namespace FastqSplitter
         {
             // GroupBy uses the boxed cell values as keys, so DBNull cells form one group of their
             // own.
-            int iCount = dt.Select(criteria).GroupBy(x => x[groupField]).Count();
-            return iCount;
+            return dt.Select(criteria).GroupBy(x => x[groupField]).Count();
         }
 
         /// <summary>
@@ -34,8 +33,7 @@ namespace FastqSplitter
         /// </summary>
         public static int GetDataTableCount(DataTable dt, string criteria)
         {
-            int iCount = dt.Select(criteria).Count();
-            return iCount;
+            return dt.Select(criteria).Count();
         }
 
         /// <summary>
@@ -666,7 +664,6 @@ namespace FastqSplitter
         {
             string line1, line2, line3, line4;
             string[] split1;
-            string retVal;
             using FileStream fileStream = new FileStream(fastqFile, FileMode.Open, FileAccess.Read);
             BufferedStream bufferedStream = new BufferedStream(fileStream);
             StreamReader reader = new StreamReader(bufferedStream);
@@ -693,8 +690,7 @@ namespace FastqSplitter
                     split1 = line1.Split('/');
                     // A header with fewer than three '/'-separated parts throws an
                     // IndexOutOfRangeException.
-                    retVal = string.Format("{0}/{1}/{2}", split1[0], split1[1], split1[2]);
-                    row.ItemArray = new object[] { line1, line2, line3, line4, retVal, null, null }; 
+                    row.ItemArray = new object[] { line1, line2, line3, line4, string.Format("{0}/{1}/{2}", split1[0], split1[1], split1[2]), null, null }; 
                     dt.Rows.Add(row);
                 }
             }
@@ -726,8 +722,7 @@ namespace FastqSplitter
             {
                 vIndex = 0;
                 DataRow dr = dt.NewRow();
-                var value1 = values[i];
-                foreach (string item in value1)
+                foreach (string item in values[i])
                     {
                     if (!string.IsNullOrEmpty(item))
                     {

@@ -239,8 +239,7 @@ namespace FastqSplitter
             {
                 if (!goodLetters.Contains(seqChars[i]))
                 {
-                    Tuple<string, int> tpl = Tuple.Create(seqChars[i].ToString(), i);
-                    tupleList.Add(tpl);
+                    tupleList.Add(Tuple.Create(seqChars[i].ToString(), i));
                 }
             }
             return tupleList;
