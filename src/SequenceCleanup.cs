@@ -28,7 +28,7 @@ namespace FastqSplitter
         /// </summary>
         private List<Replacer> GetReplacements(string nucleotide)
         {
-            var newCharsList = new List<SequenceCleanup.Replacer>();
+            var newCharsList = new List<Replacer>();
             switch (nucleotide)
             {
                 case "R":
